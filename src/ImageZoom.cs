@@ -493,9 +493,8 @@ namespace DrameTec.ImageZoom {
                     cellControl.Controls.Add(zoomEntry);
                     rowControl.Controls.Add(cellControl);
 
-                    // In single mode the ClientID is joined with no "_", unlike the gallery path
-                    // in GetGalleryControl.
-                    _imageZoomEntry.Add(ClientID + zoomEntry.ClientID);
+                    // Joined with "_" as in GetGalleryControl, so the id is the one the entry renders.
+                    _imageZoomEntry.Add(ClientID + "_" + zoomEntry.ClientID);
                 }
 
                 Controls.Add(rowControl);
@@ -575,8 +574,9 @@ namespace DrameTec.ImageZoom {
 
                 OnDataBinding(EventArgs.Empty);
                 // Existing children are cleared before the rebuild, so a hierarchy built earlier
-                // in CreateChildControls is not doubled.
+                // in CreateChildControls is not doubled. The watermark field goes back first.
                 Controls.Clear();
+                Controls.Add(new HiddenField {Value = WatermarkText, ID = "_izwmtxt"});
                 CreateControlHierarchy(true);
             }
 
@@ -732,7 +732,7 @@ namespace DrameTec.ImageZoom {
          Description("Thumbnail height")]
         public int ThumbnailHeight {
             get {
-                return ViewState["Thumbnailwidth"] == null ? 100 : Convert.ToInt32(ViewState["ThumbnailHeight"]);
+                return ViewState["ThumbnailHeight"] == null ? 100 : Convert.ToInt32(ViewState["ThumbnailHeight"]);
             }
             set { ViewState["ThumbnailHeight"] = value; }
         }

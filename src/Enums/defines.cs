@@ -29,4 +29,47 @@ namespace DrameTec.ImageZoom.Enums
         /// </summary>
         Actual
     }
+
+    /// <summary>
+    /// Where the big image is placed.
+    /// </summary>
+    public enum ImageZoomPositions {
+        /// <summary>
+        /// Centred in the visible window.
+        /// </summary>
+        SCREEN_CENTER,
+        /// <summary>
+        /// At the thumbnail's place, moved by RelativeLeft and RelativeTop.
+        /// </summary>
+        RELATIVE
+    }
+
+    /// <summary>
+    /// How the big image appears.
+    /// </summary>
+    public enum ImageZoomEffects {
+        /// <summary>
+        /// The big image grows from the thumbnail's box to its target box.
+        /// </summary>
+        Zooming
+    }
+
+    /// <summary>
+    /// How the gallery lays out its entries.
+    /// </summary>
+    public enum DisplayStyle {
+        ListView,
+        Table
+    }
+
+    /// <summary>
+    /// What changed the page of the gallery.
+    /// </summary>
+    public enum PagedEventInvoker {
+        Pager,
+        Next,
+        Previous,
+        First,
+        Last
+    }
 }

@@ -1,0 +1,27 @@
+using Xunit;
+
+namespace DrameTec.ImageZoom.Tests {
+    [Collection("site")]
+    public class ZoomTests {
+        private readonly Site _site;
+
+        public ZoomTests(Site site) {
+            _site = site;
+        }
+
+        [Fact]
+        public void ClickingAThumbnailZoomsToItsBigImage() {
+            // Pages/Zoom.aspx clicks through the zoom in the browser; see its script.
+            string[] lines = _site.BrowserResult("Zoom.aspx").Split('\n');
+            Assert.Equal(7, lines.Length);
+            Assert.Matches("^single=photo02.png 300x200 centre -?[01],-?[01]$", lines[0]);
+            Assert.Equal("view=simple_oizg oizView|Big photo|Marked|next false", lines[1]);
+            Assert.Equal("closed=true", lines[2]);
+            // The next entry's big image, at its own size (BigImageSize Actual).
+            Assert.Matches("^next=photo\\d\\d.png 240x180 centre -?[01],-?[01]$", lines[3]);
+            Assert.Equal(lines[4].Substring("second=".Length), lines[3].Substring("next=".Length, "photo01.png".Length));
+            Assert.Equal("refused=Refused_ImageZoom", lines[5]);
+            Assert.Equal("after refusal=false", lines[6]);
+        }
+    }
+}
