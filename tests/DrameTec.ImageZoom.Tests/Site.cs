@@ -90,8 +90,11 @@ namespace DrameTec.ImageZoom.Tests {
         /// The thumbnails of a gallery: id, src, width and height of each.
         /// </summary>
         public static List<string[]> Thumbnails(string html, string gallery) {
-            string part = Regex.Match(html, "<div id=\"" + gallery + "__izGC\".*?</ul>", RegexOptions.Singleline).Value;
-            return Regex.Matches(part, "<img id=\"(\\w+)\" src=\"([^\"]*)\" width=\"(\\d+)\" height=\"(\\d+)\"")
+            return Images(Regex.Match(html, "<div id=\"" + gallery + "__izGC\".*?</ul>", RegexOptions.Singleline).Value);
+        }
+
+        public static List<string[]> Images(string html) {
+            return Regex.Matches(html, "<img id=\"(\\w+)\" src=\"([^\"]*)\" width=\"(\\d+)\" height=\"(\\d+)\"")
                         .Cast<Match>().Select(m => new[] {m.Groups[1].Value, HttpUtility.HtmlDecode(m.Groups[2].Value), m.Groups[3].Value, m.Groups[4].Value})
                         .ToList();
         }
