@@ -26,8 +26,9 @@
                   BigImageWidth="480" BigImageHeight="360"
                   Description="The first photo" WatermarkText="ImageZoom example" />
 
-    <h2>A gallery of the image folder</h2>
-    <iz:ImageZoom ID="FolderGallery" runat="server" ImageUrl="~/images" PageSize="5" />
+    <h2>A gallery of the image folder, its thumbnails made by ImageZoomHandler.ashx</h2>
+    <iz:ImageZoom ID="FolderGallery" runat="server" ImageUrl="~/images" PageSize="5" Description="ImageZoom"
+                  RenderingMode="HttpHandler" ThumbnailWatermark="true" EnableCacheDirectory="true" CacheDirectory="~/cache" />
 
     <h2>A gallery bound to a DataTable</h2>
     <iz:ImageZoom ID="BoundGallery" runat="server" DataUrlField="Url" DataDescriptionField="Title" PageSize="4" />

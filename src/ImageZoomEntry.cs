@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Drawing;
 using System.Text;
 using System.Web;
 using System.Web.UI;
@@ -107,6 +108,27 @@ namespace DrameTec.ImageZoom {
         }
 
         /// <summary>
+        /// With RenderingMode HttpHandler, a site image goes through the handler at the thumbnail's size, with
+        /// the watermark and the cache folder when they are on.
+        /// </summary>
+        private string ThumbnailUrl() {
+            if (_owner.RenderingMode != RenderingModes.HttpHandler || ImageUrl.StartsWith("http://") || ImageUrl.StartsWith("https://"))
+                return ImageUrl;
+            StringBuilder url = new StringBuilder(_owner.HttpHandlerName);
+            url.Append("?img=").Append(HttpUtility.UrlEncode(_owner.ResolveUrl(ImageUrl)))
+               .Append("&w=").Append(Thumnailwidth).Append("&h=").Append(ThumnailHeight);
+            if (_owner.ThumbnailWatermark)
+                url.Append("&wm=").Append(HttpUtility.UrlEncode(Description))
+                   .Append("&wmc=").Append(HttpUtility.UrlEncode(ColorTranslator.ToHtml(_owner.ThumbnailWatermarkColor)))
+                   .Append("&wmf=").Append(HttpUtility.UrlEncode(_owner.ThumbnailWatermarkFontFamily))
+                   .Append("&wms=").Append(_owner.ThumbnailWatermarkFontSize)
+                   .Append("&wmst=").Append((int) _owner.ThumbnailWatermarkFontStyle);
+            if (EnableDiskCaching)
+                url.Append("&cache=").Append(HttpUtility.UrlEncode(_owner.CacheDirectory));
+            return url.ToString();
+        }
+
+        /// <summary>
         /// Everything is applied here, since in a callback the entry is rendered outside the page
         /// life cycle; its script then goes back with the callback result instead.
         /// </summary>
@@ -115,7 +137,7 @@ namespace DrameTec.ImageZoom {
                 _owner._izScriptManager.RegisterStartupScript("izEntry_" + ClientID, StartupScript(), true);
 
             writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
-            writer.AddAttribute(HtmlTextWriterAttribute.Src, ImageUrl);
+            writer.AddAttribute(HtmlTextWriterAttribute.Src, ThumbnailUrl());
             writer.AddAttribute(HtmlTextWriterAttribute.Width, Thumnailwidth.ToString());
             writer.AddAttribute(HtmlTextWriterAttribute.Height, ThumnailHeight.ToString());
             writer.AddAttribute(HtmlTextWriterAttribute.Alt, AlternateText ?? "");

@@ -12,6 +12,7 @@
     <iz:ImageZoom ID="Paged" runat="server" ImageUrl="~/images" PageSize="5" OnPageChanged="Changed" />
     <iz:ImageZoom ID="Styled" runat="server" ImageUrl="~/images/photo02.png" BigImageUrl="~/images/photo03.png"
                   StyleFolder="~/styles/blue" ThumbnailHeight="90" />
+    <iz:ImageZoom ID="Remote" runat="server" ImageUrl="https://images.example/remote.png" RenderingMode="HttpHandler" />
 </form>
 </body>
 </html>

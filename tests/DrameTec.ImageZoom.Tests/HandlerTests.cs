@@ -1,0 +1,56 @@
+using System.Drawing;
+using System.IO;
+using System.Net;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace DrameTec.ImageZoom.Tests {
+    [Collection("site")]
+    public class HandlerTests {
+        private readonly Site _site;
+
+        public HandlerTests(Site site) {
+            _site = site;
+        }
+
+        [Fact]
+        public void HandlerDrawsWatermarksCachesAndServesTheFolderGallerysThumbnails() {
+            string page = _site.Get("Default.aspx");
+            string[] thumbnail = Site.Thumbnails(page, "FolderGallery")[0];
+            Match src = Regex.Match(thumbnail[1], "^/ImageZoomHandler.ashx\\?img=%2fimages%2f(photo\\d\\d).png&w=100&h=100" +
+                                                  "(&wm=ImageZoom&wmc=WhiteSmoke&wmf=verdana&wms=12&wmst=1)&cache=%7e%2fcache$");
+            Assert.True(src.Success, thumbnail[1]);
+            Assert.Contains("DrameTecIZ.add(\"" + thumbnail[0] + "\",{owner:\"FolderGallery\",multi:true,bigImageUrl:\"/images/" + src.Groups[1].Value + ".png\"", page);
+
+            string cached = Path.Combine(_site.Folder, "cache", src.Groups[1].Value + "_100x100_wm.png");
+            Assert.False(File.Exists(cached));
+            byte[] marked = Bytes(thumbnail[1]);
+            Assert.True(File.Exists(cached));
+            byte[] plain = Bytes(thumbnail[1].Replace(src.Groups[2].Value, "").Replace("&cache=%7e%2fcache", ""));
+            using (Bitmap markedImage = new Bitmap(new MemoryStream(marked)))
+            using (Bitmap plainImage = new Bitmap(new MemoryStream(plain))) {
+                Assert.Equal(new Size(100, 100), markedImage.Size);
+                Assert.Equal(new Size(100, 100), plainImage.Size);
+                int differ = 0;
+                for (int x = 0; x < 100; x++)
+                    for (int y = 0; y < 100; y++)
+                        if (markedImage.GetPixel(x, y) != plainImage.GetPixel(x, y)) differ++;
+                Assert.True(differ > 50, differ + " pixels differ");
+            }
+
+            // A later request is served from the cached file.
+            File.WriteAllBytes(cached, plain);
+            Assert.Equal(plain, Bytes(thumbnail[1]));
+
+            Assert.Equal(HttpStatusCode.NotFound, _site.Http.GetAsync(_site.BaseUrl + "ImageZoomHandler.ashx?img=%2fimages%2fnone.png&w=10&h=10").Result.StatusCode);
+            // An image named by an absolute url keeps it.
+            Assert.Contains("<img id=\"Remote_ImageZoom\" src=\"https://images.example/remote.png\"", _site.Get("Gallery.aspx"));
+        }
+
+        private byte[] Bytes(string src) {
+            var reply = _site.Http.GetAsync(_site.BaseUrl + src.TrimStart('/')).Result;
+            Assert.Equal("image/png", reply.Content.Headers.ContentType.MediaType);
+            return reply.Content.ReadAsByteArrayAsync().Result;
+        }
+    }
+}
