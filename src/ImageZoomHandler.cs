@@ -12,6 +12,9 @@ namespace DrameTec.ImageZoom {
     /// A site registers it at ImageZoomHandler.ashx.
     /// </summary>
     public class ImageZoomHandler : IHttpHandler {
+        // Mono's libgdiplus crashes the process when two threads draw text at once, so thumbnails are drawn one at a time.
+        private static readonly object DrawingLock = new object();
+
         public bool IsReusable {
             get { return true; }
         }
@@ -40,6 +43,7 @@ namespace DrameTec.ImageZoom {
                 }
             }
 
+            lock (DrawingLock)
             using (Image image = Image.FromFile(source))
             using (Bitmap thumbnail = new Bitmap(width, height))
             using (MemoryStream buffer = new MemoryStream()) {

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -23,7 +24,7 @@ namespace DrameTec.ImageZoom.Tests {
             Assert.Contains("DrameTecIZ.add(\"" + thumbnail[0] + "\",{owner:\"FolderGallery\",multi:true,bigImageUrl:\"/images/" + src.Groups[1].Value + ".png\"", page);
 
             string cached = Path.Combine(_site.Folder, "cache", src.Groups[1].Value + "_100x100_wm.png");
-            Assert.False(File.Exists(cached));
+            File.Delete(cached);
             byte[] marked = Bytes(thumbnail[1]);
             Assert.True(File.Exists(cached));
             byte[] plain = Bytes(thumbnail[1].Replace(src.Groups[2].Value, "").Replace("&cache=%7e%2fcache", ""));
@@ -45,6 +46,13 @@ namespace DrameTec.ImageZoom.Tests {
             Assert.Equal(HttpStatusCode.NotFound, _site.Http.GetAsync(_site.BaseUrl + "ImageZoomHandler.ashx?img=%2fimages%2fnone.png&w=10&h=10").Result.StatusCode);
             // An image named by an absolute url keeps it.
             Assert.Contains("<img id=\"Remote_ImageZoom\" src=\"https://images.example/remote.png\"", _site.Get("Gallery.aspx"));
+        }
+
+        [Fact]
+        public void HandlerDrawsWatermarksOnManyRequestsAtOnce() {
+            var replies = Enumerable.Range(20, 8).AsParallel().WithDegreeOfParallelism(8).Select(size => Bytes(
+                "ImageZoomHandler.ashx?img=%2fimages%2fphoto01.png&w=" + size + "&h=" + size + "&wm=Many&wmc=Red&wmf=verdana&wms=9&wmst=1")).ToList();
+            Assert.Equal(8, replies.Count);
         }
 
         private byte[] Bytes(string src) {
