@@ -40,7 +40,7 @@ namespace DrameTec.ImageZoom.Tests {
 
         [Fact]
         public void CallbackGalleryPagesInTheBrowserWithoutPostback() {
-            // Pages/Callback.aspx pages, zooms and fails a callback in the browser; see its script.
+            // Pages/Callback.aspx pages, zooms and fails a callback in the browser, with a ScriptManager on the page; see its script.
             string last = new DirectoryInfo(Path.Combine(_site.Folder, "images")).GetFiles("*.png")[11].Name;
             Assert.Equal(new[] {
                 "next=5 Paged_ImageZoomEntry20 100|6 to 10 of 12|2",

@@ -23,5 +23,17 @@ namespace DrameTec.ImageZoom.Tests {
             Assert.Equal("refused=Refused_ImageZoom", lines[5]);
             Assert.Equal("after refusal=false", lines[6]);
         }
+
+        [Fact]
+        public void ClientEventsRunInOrderAndAFalseBeforeEventKeepsTheState() {
+            // Pages/Events.aspx clicks the thumbnail, close button, background and big image; see its script.
+            Assert.Equal(new[] {
+                "beforeImageClick S|open false",
+                "beforeImageClick S,imageClick S,beforeZoomIn S,zoomIn S|open true",
+                "beforeClose S|open true",
+                "beforeBackground S,background S,beforeZoomOut S|open true",
+                "beforeBig S,big S,beforeZoomOut S,zoomOut S|open false"
+            }, _site.BrowserResult("Events.aspx").Replace("Single_ImageZoom", "S").Split('\n'));
+        }
     }
 }

@@ -3,6 +3,7 @@
 <head runat="server"><title>Callback</title></head>
 <body>
 <form runat="server">
+    <asp:ScriptManager ID="Scripts" runat="server" />
     <iz:ImageZoom ID="Paged" runat="server" ImageUrl="~/images" PageSize="5" CallbackMode="true" />
 </form>
 <pre id="result"></pre>
