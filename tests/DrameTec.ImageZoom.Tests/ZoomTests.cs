@@ -13,7 +13,7 @@ namespace DrameTec.ImageZoom.Tests {
         public void ClickingAThumbnailZoomsToItsBigImage() {
             // Pages/Zoom.aspx clicks through the zoom in the browser; see its script.
             string[] lines = _site.BrowserResult("Zoom.aspx").Split('\n');
-            Assert.Equal(7, lines.Length);
+            Assert.Equal(8, lines.Length);
             Assert.Matches("^single=photo02.png 300x200 centre -?[01],-?[01]$", lines[0]);
             Assert.Equal("view=simple_oizg oizView|Big photo|Marked|next false", lines[1]);
             Assert.Equal("closed=true", lines[2]);
@@ -22,6 +22,7 @@ namespace DrameTec.ImageZoom.Tests {
             Assert.Equal(lines[4].Substring("second=".Length), lines[3].Substring("next=".Length, "photo01.png".Length));
             Assert.Equal("refused=Refused_ImageZoom", lines[5]);
             Assert.Equal("after refusal=false", lines[6]);
+            Assert.Equal("relative=30,20 400x400 background 0.4 499 image 500", lines[7]);
         }
 
         [Fact]

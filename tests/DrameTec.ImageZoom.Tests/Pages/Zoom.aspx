@@ -7,6 +7,8 @@
                   BigImageWidth="300" BigImageHeight="200" Description="Big photo" WatermarkText="Marked" />
     <iz:ImageZoom ID="Gallery" runat="server" ImageUrl="~/images" PageSize="3" BigImageSize="Actual" />
     <iz:ImageZoom ID="Refused" runat="server" ImageUrl="~/images/photo03.png" OnBeforeZoomIn="refuse" />
+    <iz:ImageZoom ID="Relative" runat="server" ImageUrl="~/images/photo04.png" Position="RELATIVE" RelativeLeft="30"
+                  RelativeTop="20" BackgroundOpacity="40" zIndex="500" ShowLoading="false" />
 </form>
 <pre id="result"></pre>
 <script>
@@ -40,7 +42,14 @@
                             $('#Refused_ImageZoom').click();
                             setTimeout(function () {
                                 lines.push('after refusal=' + !!$('.oizView'));
-                                $('#result').textContent = lines.join('\n');
+                                $('#Relative_ImageZoom').click();
+                                when(function () { return $('.oizClose'); }, function () {
+                                    var t = $('#Relative_ImageZoom').getBoundingClientRect(), r = $('.oizBigImage').getBoundingClientRect();
+                                    var bg = getComputedStyle($('.oizZoomModeBg')), box = getComputedStyle($('.oizBox'));
+                                    lines.push('relative=' + Math.round(r.left - t.left) + ',' + Math.round(r.top - t.top) + ' ' + r.width + 'x' + r.height +
+                                        ' background ' + bg.opacity + ' ' + bg.zIndex + ' image ' + box.zIndex);
+                                    $('#result').textContent = lines.join('\n');
+                                });
                             }, 500);
                         });
                     });
