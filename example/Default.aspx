@@ -31,7 +31,8 @@
                   RenderingMode="HttpHandler" ThumbnailWatermark="true" EnableCacheDirectory="true" CacheDirectory="~/cache" />
 
     <h2>A gallery bound to a DataTable</h2>
-    <iz:ImageZoom ID="BoundGallery" runat="server" DataUrlField="Url" DataDescriptionField="Title" PageSize="4" />
+    <iz:ImageZoom ID="BoundGallery" runat="server" DataUrlField="Url" DataDescriptionField="Title" PageSize="4"
+                  WatermarkText="Bound" />
 </form>
 </body>
 </html>

@@ -61,6 +61,8 @@ namespace DrameTec.ImageZoom.Tests {
         public void BoundGalleryHandsEachEntryItsDescription() {
             string page = _site.Get("Default.aspx");
             Assert.Equal(new[] {"1", "2", "3", "4"}, Descriptions(page));
+            // The watermark field is there on the request that binds, too.
+            Assert.Contains("<input type=\"hidden\" id=\"BoundGallery__izwmtxt\" name=\"BoundGallery$_izwmtxt\" value=\"Bound\" />", page);
             page = _site.Click("Default.aspx", page, "BoundGallery", "Next");
             Assert.Equal(new[] {"5", "6", "7", "8"}, Descriptions(page));
             Assert.Equal(" 5 to 8 of 12", Site.RangeLabel(page, "BoundGallery"));
