@@ -61,7 +61,7 @@ namespace DrameTec.ImageZoom {
         public override string ClientID {
             get {
                 Control container = NamingContainer;
-                return container == null || container is Page ? ID : container.ClientID + ClientIDSeparator + ID;
+                return container == null ? ID : container.ClientID + ClientIDSeparator + ID;
             }
         }
 
