@@ -2381,7 +2381,7 @@ namespace DrameTec.ImageZoom {
                                                           "DrameTec.ImageZoom.Resources.style.simple.min.css").Replace
                     (".css", "");
             } else {
-                Css = StyleFolder + "/" + _style;
+                Css = StyleFolder + "/" + _style + ".css";
             }
 
             return Css;

@@ -1,14 +1,18 @@
+using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using System.Web;
 
 namespace DrameTec.ImageZoom {
     /// <summary>
     /// Serves the thumbnails of RenderingMode HttpHandler: the site image named by "img", drawn at "w" x "h",
     /// with the text "wm" drawn on it in the colour "wmc", font family "wmf", size "wms" and style "wmst",
-    /// and, when "cache" is given, kept in that folder of the site (the image's own folder when it is empty).
+    /// and, when "cache" is given, kept in that folder of the site (the image's own folder when it is empty),
+    /// named by the image, the size and a hash of all that is drawn, and ending in ".thumb" so that no gallery lists it.
     /// A site registers it at ImageZoomHandler.ashx.
     /// </summary>
     public class ImageZoomHandler : IHttpHandler {
@@ -35,8 +39,10 @@ namespace DrameTec.ImageZoom {
             if (query["cache"] != null) {
                 string folder = query["cache"] == "" ? Path.GetDirectoryName(source) : context.Server.MapPath(query["cache"]);
                 Directory.CreateDirectory(folder);
-                cached = Path.Combine(folder, string.Format("{0}_{1}x{2}{3}{4}", Path.GetFileNameWithoutExtension(source), width, height,
-                                                            string.IsNullOrEmpty(watermark) ? "" : "_wm", jpeg ? ".jpg" : ".png"));
+                string drawn = string.Join("|", query["img"], watermark, query["wmc"], query["wmf"], query["wms"], query["wmst"]);
+                using (SHA1 hash = SHA1.Create())
+                    cached = Path.Combine(folder, string.Format("{0}_{1}x{2}_{3}.thumb", Path.GetFileNameWithoutExtension(source), width, height,
+                                                                BitConverter.ToString(hash.ComputeHash(Encoding.UTF8.GetBytes(drawn))).Replace("-", "")));
                 if (File.Exists(cached)) {
                     context.Response.WriteFile(cached);
                     return;

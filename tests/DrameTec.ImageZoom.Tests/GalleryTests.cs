@@ -91,6 +91,19 @@ namespace DrameTec.ImageZoom.Tests {
         }
 
         [Fact]
+        public void AsyncPostbackLinksTheStyleFolderStylesheetAndPages() {
+            string page = _site.Get("Async.aspx");
+            string next = Regex.Match(page, "Green\\$ctl\\d+\\$Next").Value;
+            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, _site.BaseUrl + "Async.aspx");
+            request.Headers.Add("X-MicrosoftAjax", "Delta=true");
+            string reply = _site.Send(request, page, "__EVENTTARGET", next, "__ASYNCPOST", "true", "Scripts", "Panel|" + next);
+            Assert.Contains("linkElement.href = 'styles/green/green.css'", reply);
+            string[] files = new DirectoryInfo(Path.Combine(_site.Folder, "images")).GetFiles("*.png").Select(f => "/images/" + f.Name).ToArray();
+            Assert.Equal(files.Skip(5).Take(5), Site.Thumbnails(reply, "Green").Select(t => t[1]));
+            Assert.Equal(" 6 to 10 of 12", Site.RangeLabel(reply, "Green"));
+        }
+
+        [Fact]
         public void EntryListsHoldTheRenderedIdsAndNoGalleryRepeatsAnother() {
             string page = _site.Get("Default.aspx");
             string[] galleries = {"SingleImage", "FolderGallery", "BoundGallery"};

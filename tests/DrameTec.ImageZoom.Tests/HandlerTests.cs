@@ -23,10 +23,10 @@ namespace DrameTec.ImageZoom.Tests {
             Assert.True(src.Success, thumbnail[1]);
             Assert.Contains("DrameTecIZ.add(\"" + thumbnail[0] + "\",{owner:\"FolderGallery\",multi:true,bigImageUrl:\"/images/" + src.Groups[1].Value + ".png\"", page);
 
-            string cached = Path.Combine(_site.Folder, "cache", src.Groups[1].Value + "_100x100_wm.png");
-            File.Delete(cached);
+            string cache = Path.Combine(_site.Folder, "cache");
+            if (Directory.Exists(cache)) Directory.Delete(cache, true);
             byte[] marked = Bytes(thumbnail[1]);
-            Assert.True(File.Exists(cached));
+            string cached = Assert.Single(Directory.GetFiles(cache));
             byte[] plain = Bytes(thumbnail[1].Replace(src.Groups[2].Value, "").Replace("&cache=%7e%2fcache", ""));
             using (Bitmap markedImage = new Bitmap(new MemoryStream(marked)))
             using (Bitmap plainImage = new Bitmap(new MemoryStream(plain))) {
@@ -42,6 +42,15 @@ namespace DrameTec.ImageZoom.Tests {
             // A later request is served from the cached file.
             File.WriteAllBytes(cached, plain);
             Assert.Equal(plain, Bytes(thumbnail[1]));
+            // Each value that changes what is drawn keeps a thumbnail of its own.
+            foreach (string value in new[] {"wm=Other", "wmc=Red", "wmf=serif", "wms=20", "wmst=0"}) {
+                string other = Regex.Replace(thumbnail[1], value.Split('=')[0] + "=[^&]*", value);
+                Assert.Equal(Bytes(other.Replace("&cache=%7e%2fcache", "")), Bytes(other));
+            }
+            // Kept in the image's own folder (no CacheDirectory), a thumbnail is served from there and stays out of the gallery.
+            string own = thumbnail[1].Replace("&cache=%7e%2fcache", "&cache=");
+            Assert.Equal(Bytes(own), Bytes(own));
+            Assert.Equal(" 1 to 5 of 12", Site.RangeLabel(_site.Get("Default.aspx"), "FolderGallery"));
 
             Assert.Equal(HttpStatusCode.NotFound, _site.Http.GetAsync(_site.BaseUrl + "ImageZoomHandler.ashx?img=%2fimages%2fnone.png&w=10&h=10").Result.StatusCode);
             // An image named by an absolute url keeps it.

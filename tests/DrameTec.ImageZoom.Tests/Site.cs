@@ -66,12 +66,20 @@ namespace DrameTec.ImageZoom.Tests {
         /// Posts the form of a page back as a browser does, with the page's hidden fields and the given ones.
         /// </summary>
         public string Post(string path, string page, params string[] nameValues) {
+            return Send(new HttpRequestMessage(HttpMethod.Post, BaseUrl + path), page, nameValues);
+        }
+
+        /// <summary>
+        /// Sends a request (its headers set by the caller) with the form of a page, as Post does.
+        /// </summary>
+        public string Send(HttpRequestMessage request, string page, params string[] nameValues) {
             Dictionary<string, string> form = new Dictionary<string, string>();
             foreach (Match m in Regex.Matches(page, "<input type=\"hidden\" name=\"(__\\w+)\" id=\"\\w+\" value=\"([^\"]*)\""))
                 form[m.Groups[1].Value] = HttpUtility.HtmlDecode(m.Groups[2].Value);
             for (int i = 0; i < nameValues.Length; i += 2)
                 form[nameValues[i]] = nameValues[i + 1];
-            HttpResponseMessage reply = Http.PostAsync(BaseUrl + path, new FormUrlEncodedContent(form)).Result;
+            request.Content = new FormUrlEncodedContent(form);
+            HttpResponseMessage reply = Http.SendAsync(request).Result;
             string body = reply.Content.ReadAsStringAsync().Result;
             Assert.True(reply.IsSuccessStatusCode, body);
             return body;
