@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -41,7 +40,7 @@ namespace DrameTec.ImageZoom.Tests {
         [Fact]
         public void CallbackGalleryPagesInTheBrowserWithoutPostback() {
             // Pages/Callback.aspx pages, zooms and fails a callback in the browser, with a ScriptManager on the page; see its script.
-            string last = new DirectoryInfo(Path.Combine(_site.Folder, "images")).GetFiles("*.png")[11].Name;
+            string last = _site.ImageNames()[11];
             Assert.Equal(new[] {
                 "next=5 Paged_ImageZoomEntry20 100|6 to 10 of 12|2",
                 "page 3=2 Paged_ImageZoomEntry30 100|11 to 12 of 12|3",

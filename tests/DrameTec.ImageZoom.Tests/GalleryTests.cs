@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -28,7 +27,7 @@ namespace DrameTec.ImageZoom.Tests {
 
         [Fact]
         public void FolderGalleryPagesByPostbackAndRaisesPageChanged() {
-            string[] files = new DirectoryInfo(Path.Combine(_site.Folder, "images")).GetFiles("*.png").Select(f => f.Name).ToArray();
+            string[] files = _site.ImageNames();
             Assert.Equal(12, files.Length);
 
             string page = _site.Get("Gallery.aspx");
@@ -98,8 +97,7 @@ namespace DrameTec.ImageZoom.Tests {
             request.Headers.Add("X-MicrosoftAjax", "Delta=true");
             string reply = _site.Send(request, page, "__EVENTTARGET", next, "__ASYNCPOST", "true", "Scripts", "Panel|" + next);
             Assert.Contains("linkElement.href = 'styles/green/green.css'", reply);
-            string[] files = new DirectoryInfo(Path.Combine(_site.Folder, "images")).GetFiles("*.png").Select(f => "/images/" + f.Name).ToArray();
-            Assert.Equal(files.Skip(5).Take(5), Site.Thumbnails(reply, "Green").Select(t => t[1]));
+            Assert.Equal(_site.ImageNames().Skip(5).Take(5).Select(f => "/images/" + f), Site.Thumbnails(reply, "Green").Select(t => t[1]));
             Assert.Equal(" 6 to 10 of 12", Site.RangeLabel(reply, "Green"));
         }
 

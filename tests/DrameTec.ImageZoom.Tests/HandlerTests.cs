@@ -19,7 +19,7 @@ namespace DrameTec.ImageZoom.Tests {
             string page = _site.Get("Default.aspx");
             string[] thumbnail = Site.Thumbnails(page, "FolderGallery")[0];
             Match src = Regex.Match(thumbnail[1], "^/ImageZoomHandler.ashx\\?img=%2fimages%2f(photo\\d\\d).png&w=100&h=100" +
-                                                  "(&wm=ImageZoom&wmc=WhiteSmoke&wmf=verdana&wms=12&wmst=1)&cache=%7e%2fcache$");
+                                                  "(&wm=ImageZoom&wmc=WhiteSmoke&wmf=verdana&wms=12&wmst=1)(&cache=%7e%2fcache)$");
             Assert.True(src.Success, thumbnail[1]);
             Assert.Contains("DrameTecIZ.add(\"" + thumbnail[0] + "\",{owner:\"FolderGallery\",multi:true,bigImageUrl:\"/images/" + src.Groups[1].Value + ".png\"", page);
 
@@ -27,7 +27,7 @@ namespace DrameTec.ImageZoom.Tests {
             if (Directory.Exists(cache)) Directory.Delete(cache, true);
             byte[] marked = Bytes(thumbnail[1]);
             string cached = Assert.Single(Directory.GetFiles(cache));
-            byte[] plain = Bytes(thumbnail[1].Replace(src.Groups[2].Value, "").Replace("&cache=%7e%2fcache", ""));
+            byte[] plain = Bytes(thumbnail[1].Replace(src.Groups[2].Value, "").Replace(src.Groups[3].Value, ""));
             using (Bitmap markedImage = new Bitmap(new MemoryStream(marked)))
             using (Bitmap plainImage = new Bitmap(new MemoryStream(plain))) {
                 Assert.Equal(new Size(100, 100), markedImage.Size);
@@ -45,10 +45,10 @@ namespace DrameTec.ImageZoom.Tests {
             // Each value that changes what is drawn keeps a thumbnail of its own.
             foreach (string value in new[] {"wm=Other", "wmc=Red", "wmf=serif", "wms=20", "wmst=0"}) {
                 string other = Regex.Replace(thumbnail[1], value.Split('=')[0] + "=[^&]*", value);
-                Assert.Equal(Bytes(other.Replace("&cache=%7e%2fcache", "")), Bytes(other));
+                Assert.Equal(Bytes(other.Replace(src.Groups[3].Value, "")), Bytes(other));
             }
             // Kept in the image's own folder (no CacheDirectory), a thumbnail is served from there and stays out of the gallery.
-            string own = thumbnail[1].Replace("&cache=%7e%2fcache", "&cache=");
+            string own = thumbnail[1].Replace(src.Groups[3].Value, "&cache=");
             Assert.Equal(Bytes(own), Bytes(own));
             Assert.Equal(" 1 to 5 of 12", Site.RangeLabel(_site.Get("Default.aspx"), "FolderGallery"));
 

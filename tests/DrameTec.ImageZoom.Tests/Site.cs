@@ -58,6 +58,13 @@ namespace DrameTec.ImageZoom.Tests {
             }
         }
 
+        /// <summary>
+        /// The names of the site's images, in directory order, as the folder galleries list them.
+        /// </summary>
+        public string[] ImageNames() {
+            return new DirectoryInfo(Path.Combine(Folder, "images")).GetFiles("*.png").Select(f => f.Name).ToArray();
+        }
+
         public string Get(string path) {
             return Http.GetStringAsync(BaseUrl + path).Result;
         }
