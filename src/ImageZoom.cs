@@ -192,7 +192,7 @@ namespace DrameTec.ImageZoom {
 
         /// <summary>
         /// Lists the file names, not the paths, of images in the folder mapped from ImageUrl. The
-        /// names come grouped by extension pattern. A missing folder gives an empty list.
+        /// names come grouped by extension pattern, each once. A missing folder gives an empty list.
         /// </summary>
         public List<string> GetFiles() {
             List<string> lst = new List<string>();
@@ -203,7 +203,8 @@ namespace DrameTec.ImageZoom {
                 foreach (string e in ext) {
                     infos = new DirectoryInfo(folderPath).GetFiles(e);
                     foreach (FileInfo info in infos) {
-                        lst.Add(info.Name);
+                        if (!lst.Contains(info.Name))
+                            lst.Add(info.Name);
                     }
                 }
             }
@@ -1108,15 +1109,18 @@ namespace DrameTec.ImageZoom {
         /// </summary>
         private List<string> InternalDataSource {
             // The field is filled from view state once, on first read, while it is still empty.
-            // Setting the property writes only to view state, so the getter picks up the new list
-            // only while the field is empty.
+            // Setting the property writes both and hands the new list to the paging builder, so
+            // the gallery pages the new list.
             get {
                 if (ViewState["_dataSource"] != null && _dataSource.Count == 0) {
                     _dataSource = ViewState["_dataSource"] as List<string>;
                 }
                 return _dataSource;
             }
-            set { ViewState["_dataSource"] = value; }
+            set {
+                ViewState["_dataSource"] = _dataSource = value;
+                if (_builder != null) _builder.Source = value;
+            }
         }
 
         [Browsable(false)]
@@ -1609,7 +1613,7 @@ namespace DrameTec.ImageZoom {
                     pageButton.Attributes.Add("href",
                                               string.Format("javascript:{0}.page(" + pageIndex.ToString() + ")", ClientID));
                     pageScript.Append(" = function(arg,context){ " + callbackRef + "};");
-                    Page.ClientScript.RegisterStartupScript(typeof (ImageZoom), "_izP" + pageIndex.ToString(),
+                    Page.ClientScript.RegisterStartupScript(typeof (ImageZoom), "_izP" + ClientID + pageIndex.ToString(),
                                                             pageScript.ToString(), true);
                 } else {
                     pageButton.Click += Pager_Click;
@@ -2529,7 +2533,7 @@ namespace DrameTec.ImageZoom {
             #region register script
             bool isInsideGrid = false;
 
-            // Inside a callback grid, the id script is built into a hidden div, because startup
+            // Inside a callback grid, the id script is written into a hidden div, because startup
             // scripts are not run there.
             if (ScriptManagerHelper.IsInsideGridWithCallback(this)) {
                 isInsideGrid = true;
@@ -2548,6 +2552,7 @@ namespace DrameTec.ImageZoom {
                 script.Attributes.Add("class", "ob_iCallbackScript");
                 script.Attributes.Add("style", "display:none");
                 script.InnerHtml = RegisterScript();
+                script.RenderControl(writer);
                 script.Dispose();
             }
             else if (!CheckAjaxPageInheritance())

@@ -123,7 +123,7 @@ namespace DrameTec.ImageZoom {
                    .Append("&wmf=").Append(HttpUtility.UrlEncode(_owner.ThumbnailWatermarkFontFamily))
                    .Append("&wms=").Append(_owner.ThumbnailWatermarkFontSize)
                    .Append("&wmst=").Append((int) _owner.ThumbnailWatermarkFontStyle);
-            if (EnableDiskCaching)
+            if (_owner.EnableCacheDirectory)
                 url.Append("&cache=").Append(HttpUtility.UrlEncode(_owner.CacheDirectory));
             return url.ToString();
         }

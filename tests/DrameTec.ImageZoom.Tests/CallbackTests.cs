@@ -39,6 +39,11 @@ namespace DrameTec.ImageZoom.Tests {
 
         [Fact]
         public void CallbackGalleryPagesInTheBrowserWithoutPostback() {
+            // Each callback gallery on the page registers its page functions.
+            string page = _site.Get("Callback.aspx");
+            foreach (string gallery in new[] {"Paged", "Second"})
+                Assert.Equal(3, Regex.Matches(page, "var iz\\w+ = function\\(arg,context\\)\\{ window.WebForm_DoCallback\\('" + gallery + "'").Count);
+
             // Pages/Callback.aspx pages, zooms and fails a callback in the browser, with a ScriptManager on the page; see its script.
             string last = _site.ImageNames()[11];
             Assert.Equal(new[] {

@@ -65,6 +65,10 @@ namespace DrameTec.ImageZoom.Tests {
             page = _site.Click("Default.aspx", page, "BoundGallery", "Next");
             Assert.Equal(new[] {"5", "6", "7", "8"}, Descriptions(page));
             Assert.Equal(" 5 to 8 of 12", Site.RangeLabel(page, "BoundGallery"));
+
+            // Bound again on a postback, the gallery shows the new data.
+            page = _site.Post("Rebind.aspx", _site.Get("Rebind.aspx"), "Rebind", "Rebind");
+            Assert.Equal(new[] {"/images/photo07.png", "/images/photo08.png", "/images/photo09.png"}, Site.Thumbnails(page, "Bound").Select(t => t[1]));
         }
 
         private static string[] Descriptions(string page) {
@@ -113,6 +117,8 @@ namespace DrameTec.ImageZoom.Tests {
                 Assert.All(rendered, id => Assert.Single(Regex.Matches(page, "<img id=\"" + id + "\"").Cast<Match>()));
             }
             Assert.Equal(10, galleries.SelectMany(g => Site.EntryList(page, g)).Distinct().Count());
+            // Inside a grid that pages by callback, the list is written into a hidden div.
+            Assert.Matches("<div class=\"ob_iCallbackScript\" style=\"display:none\">var (\\S+)_ImageZoomEntries=\\['\\1_ImageZoom'\\];</div>", _site.Get("Grid.aspx"));
         }
     }
 }

@@ -5,6 +5,7 @@
 <form runat="server">
     <asp:ScriptManager ID="Scripts" runat="server" />
     <iz:ImageZoom ID="Paged" runat="server" ImageUrl="~/images" PageSize="5" CallbackMode="true" />
+    <iz:ImageZoom ID="Second" runat="server" ImageUrl="~/images" PageSize="5" CallbackMode="true" />
 </form>
 <pre id="result"></pre>
 <script>
