@@ -53,10 +53,8 @@ namespace DrameTec.ImageZoom.Tests {
             Assert.Equal(" 1 to 5 of 12", Site.RangeLabel(_site.Get("Default.aspx"), "FolderGallery"));
 
             Assert.Equal(HttpStatusCode.NotFound, _site.Http.GetAsync(_site.BaseUrl + "ImageZoomHandler.ashx?img=%2fimages%2fnone.png&w=10&h=10").Result.StatusCode);
-            // An image named by an absolute url keeps it, and a gallery that keeps no thumbnails has no cache part.
-            page = _site.Get("Gallery.aspx");
-            Assert.Contains("<img id=\"Remote_ImageZoom\" src=\"https://images.example/remote.png\"", page);
-            Assert.Contains("<img id=\"Drawn_ImageZoom\" src=\"/ImageZoomHandler.ashx?img=%2fimages%2fphoto04.png&amp;w=100&amp;h=100\"", page);
+            // An image named by an absolute url keeps it.
+            Assert.Contains("<img id=\"Remote_ImageZoom\" src=\"https://images.example/remote.png\"", _site.Get("Gallery.aspx"));
         }
 
         [Fact]

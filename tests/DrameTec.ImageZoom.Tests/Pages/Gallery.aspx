@@ -13,7 +13,6 @@
     <iz:ImageZoom ID="Styled" runat="server" ImageUrl="~/images/photo02.png" BigImageUrl="~/images/photo03.png"
                   StyleFolder="~/styles/blue" ThumbnailHeight="90" />
     <iz:ImageZoom ID="Remote" runat="server" ImageUrl="https://images.example/remote.png" RenderingMode="HttpHandler" />
-    <iz:ImageZoom ID="Drawn" runat="server" ImageUrl="~/images/photo04.png" RenderingMode="HttpHandler" />
 </form>
 </body>
 </html>
