@@ -18,6 +18,8 @@ namespace DrameTec.ImageZoom {
             _owner = owner;
         }
 
+        // Set by ImageZoom and shared by the whole process, so an entry reads its owner's
+        // MultiMode and EnableCacheDirectory instead of these.
         internal static bool MultiMode { get; set; }
 
         internal static bool EnableDiskCaching { get; set; }
