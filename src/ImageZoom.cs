@@ -404,7 +404,6 @@ namespace DrameTec.ImageZoom {
         /// does not change what is built.
         /// </summary>
         private void CreateControlHierarchy(bool useDataSource) {
-            ImageZoomEntry zoomEntry;
             if (MultiMode) {
                 InstantiateTemplate();
 
@@ -426,15 +425,13 @@ namespace DrameTec.ImageZoom {
                     GetPageSizeSelector();
                 }
 
-                HtmlGenericControl background;
                 //used for next/prev zoomed images.
-                HtmlGenericControl bg = new HtmlGenericControl("DIV");
+                HtmlGenericControl background = new HtmlGenericControl("DIV");
                 // Adds a hidden background used when stepping through zoomed images with next and
                 // previous, plus a hidden holder for scripts. The client script looks these up by
                 // these exact ids.
-                bg.InnerHtml =
+                background.InnerHtml =
                     "<div id='oizbgnextPrev' class='oizZoomModeBg' style='display:none'></div><div id='izScriptis' style='display:none'></div>";
-                background = bg;
                 background.Style.Add("display", "none");
                 Controls.Add(background);
             }
@@ -448,15 +445,13 @@ namespace DrameTec.ImageZoom {
                     CreateHeaderRow();
                 }
 
-                HtmlGenericControl iz;
-                HtmlGenericControl control = new HtmlGenericControl("div");
-                control.ID = "_izGC";
-                iz = control;
-                iz.Attributes.Add("class", IzCssSettings.CssImageZoomEntryContainer);
-                iz.Controls.Add(GetGalleryControl());
+                HtmlGenericControl gallery = new HtmlGenericControl("div");
+                gallery.ID = "_izGC";
+                gallery.Attributes.Add("class", IzCssSettings.CssImageZoomEntryContainer);
+                gallery.Controls.Add(GetGalleryControl());
              
 
-                Controls.Add(iz);
+                Controls.Add(gallery);
 
                 if (ShowFooter) {
                     CreateFooter();
@@ -480,7 +475,7 @@ namespace DrameTec.ImageZoom {
 
                 // The single-mode entry takes BigImageUrl when it is set and falls back to
                 // ImageUrl otherwise.
-                using (zoomEntry = new ImageZoomEntry(this)) {
+                using (ImageZoomEntry zoomEntry = new ImageZoomEntry(this)) {
                     zoomEntry.ID = "ImageZoom";
                     SetImageZoomProperties(zoomEntry);
 
@@ -523,8 +518,7 @@ namespace DrameTec.ImageZoom {
         /// Creates one gallery entry. The thumbnail and the zoomed image use the same url.
         /// </summary>
         private ImageZoomEntry GetZoomEntry(string id, string imgUrl, string description) {
-            ImageZoomEntry zoomEntry;
-            using (zoomEntry = new ImageZoomEntry(this)) {
+            using (ImageZoomEntry zoomEntry = new ImageZoomEntry(this)) {
                 zoomEntry.ID = id;
                 SetImageZoomProperties(zoomEntry);
                 zoomEntry.ImageUrl = imgUrl;
@@ -600,12 +594,12 @@ namespace DrameTec.ImageZoom {
         public string StyleFolder {
             get {
                 object o = ViewState["_StyleFolder"];
-                return o != null ? (string) ViewState["_StyleFolder"] : "";
+                return o != null ? (string) o : "";
             }
             // A "~" path is resolved to an app-relative url when it is set. The getter returns the
             // resolved url.
             set {
-                string val = value != string.Empty ? value.Trim() : string.Empty;
+                string val = value.Trim();
                 if (val.IndexOf("~") == 0)
                     val = ResolveUrl(val);
 
@@ -628,7 +622,7 @@ namespace DrameTec.ImageZoom {
                     return string.Empty;
                 }
 
-                return (string) ViewState["_dropStyleFolder"];
+                return (string) o;
             }
             set { ViewState["_dropStyleFolder"] = value; }
         }
@@ -667,10 +661,8 @@ namespace DrameTec.ImageZoom {
                             FileInfo f = new FileInfo(Context.Server.MapPath(val));
                             // FileAttributes is compared for equality, so this is true only when
                             // Directory is the sole attribute set.
-                            MultiMode = f.Attributes == FileAttributes.Directory ? true : false;
-                        } catch (Exception ex) {
-                            if (ex != null)
-                                ex = null;
+                            MultiMode = f.Attributes == FileAttributes.Directory;
+                        } catch (Exception) {
                             throw new Exception("Incorrect path in ImageUrl");
                         }
                     }
@@ -696,7 +688,7 @@ namespace DrameTec.ImageZoom {
             // Resolved the same way as ImageUrl, but the path is not checked on disk and the mode
             // is not changed.
             set {
-                string val = value != string.Empty ? value : "";
+                string val = value;
 
                 val = resolveServerSide(val);
 
@@ -1094,7 +1086,7 @@ namespace DrameTec.ImageZoom {
                         totalRows = totalRows + 1;
 
                     rows = totalRows;
-                    ViewState["PageRows"] = (int) rows;
+                    ViewState["PageRows"] = rows;
                 }
                 if (rows != null && (int) rows == 0) rows = 1;
 
@@ -1139,10 +1131,9 @@ namespace DrameTec.ImageZoom {
             // data url field.
             get {
                 if (ViewState["_MultiMode"] == null) {
-                    _multiMode = ImageUrl == string.Empty && !string.IsNullOrEmpty(DataUrlField) ? true : false;
+                    _multiMode = ImageUrl == string.Empty && !string.IsNullOrEmpty(DataUrlField);
                 } else {
-                    object o = ViewState["_MultiMode"];
-                    _multiMode = (bool) o;
+                    _multiMode = (bool) ViewState["_MultiMode"];
                 }
                 return _multiMode;
             }
@@ -1257,10 +1248,9 @@ namespace DrameTec.ImageZoom {
             // Paging defaults to on only in multi mode, unless it has been set explicitly.
             get {
                 if (ViewState["_EnablePaging"] == null) {
-                    _allowPaging = MultiMode ? true : false;
+                    _allowPaging = MultiMode;
                 } else {
-                    object o = ViewState["_EnablePaging"];
-                    _allowPaging = (bool) o;
+                    _allowPaging = (bool) ViewState["_EnablePaging"];
                 }
                 return _allowPaging;
             }
@@ -1339,7 +1329,7 @@ namespace DrameTec.ImageZoom {
                 // This branch can run only when DisplayStyle is Table. It grows Rows so that Rows
                 // times Columns can hold the page. For example, page size 10 with 4 columns gives
                 // 3 rows.
-                if (DisplayStyle != DisplayStyle.ListView && DisplayStyle == DisplayStyle.Table) {
+                if (DisplayStyle == DisplayStyle.Table) {
                     int totalPageSize = Rows*Columns;
 
                     if (retValue > totalPageSize) {
@@ -1479,15 +1469,15 @@ namespace DrameTec.ImageZoom {
         }
 
         private bool ShowPager {
-            get { return !(TotalPagesToShow == 1); }
+            get { return TotalPagesToShow != 1; }
         }
 
         private bool IsPreviousVisible {
-            get { return !(CurrentPageIndex == 1); }
+            get { return CurrentPageIndex != 1; }
         }
 
         private bool IsNextVisible {
-            get { return !(CurrentPageIndex == TotalPagesToShow); }
+            get { return CurrentPageIndex != TotalPagesToShow; }
         }
 
         private readonly Label _pageNum;
@@ -1611,9 +1601,9 @@ namespace DrameTec.ImageZoom {
                                                                                      ClientID + ".IZOnPaged",
                                                                                      "context", "OboutIZ_CallbackError", true);
                     pageButton.Attributes.Add("href",
-                                              string.Format("javascript:{0}.page(" + pageIndex.ToString() + ")", ClientID));
+                                              string.Format("javascript:{0}.page(" + pageIndex + ")", ClientID));
                     pageScript.Append(" = function(arg,context){ " + callbackRef + "};");
-                    Page.ClientScript.RegisterStartupScript(typeof (ImageZoom), "_izP" + ClientID + pageIndex.ToString(),
+                    Page.ClientScript.RegisterStartupScript(typeof (ImageZoom), "_izP" + ClientID + pageIndex,
                                                             pageScript.ToString(), true);
                 } else {
                     pageButton.Click += Pager_Click;
@@ -1706,7 +1696,7 @@ namespace DrameTec.ImageZoom {
             string[] options = ImageSizeOptions.Split(',');
             string optionList = "," + ImageSizeOptions + ",";
             bool found = true;
-            string imageSize = ThumbnailWidth.ToString() + "X" + ThumbnailHeight.ToString();
+            string imageSize = ThumbnailWidth + "X" + ThumbnailHeight;
 
             if (optionList.IndexOf("," + imageSize + ",") == -1) {
                 found = false;
@@ -1959,11 +1949,9 @@ namespace DrameTec.ImageZoom {
         private List<string> _pagedDataSource = new List<string>();
 
         private void GetBuilder() {
-            object obj = InternalDataSource;
-
             // Adapters are looked up by the runtime type of the data source. Only List<string> is
             // registered in the constructor.
-            _builder = Adapters[obj.GetType()];
+            _builder = Adapters[InternalDataSource.GetType()];
 
             _builder.Source = InternalDataSource;
         }
@@ -2109,8 +2097,7 @@ namespace DrameTec.ImageZoom {
                     ViewState["DataSource"] =
                         Convert.ToBase64String(dataStreamObject);
                 else {
-                    string viewState = Convert.ToBase64String(dataStreamObject);
-                    _viewState = viewState;
+                    _viewState = Convert.ToBase64String(dataStreamObject);
                 }
             }
         }
@@ -2129,8 +2116,7 @@ namespace DrameTec.ImageZoom {
             string dataStreamObject = "";
 
             if (!CallbackMode) {
-                object vState = ViewState["DataSource"];
-                dataStreamObject = vState.ToString();
+                dataStreamObject = ViewState["DataSource"].ToString();
             } else {
                 if (IsCallback && _viewState != null)
                     dataStreamObject = _viewState;
@@ -2167,7 +2153,7 @@ namespace DrameTec.ImageZoom {
                 ds.WriteXml(memDs, XmlWriteMode.WriteSchema);
 
                 // Now convert the memory stream object into a byte[]
-                byte[] temp = (memDs.ToArray());
+                byte[] temp = memDs.ToArray();
 
                 // Create an output memory stream for our compress stream
                 MemoryStream memStreamOut = new MemoryStream();
@@ -2230,8 +2216,7 @@ namespace DrameTec.ImageZoom {
             byte[] buffer = new byte[4096];
             using (MemoryStream tempStream = new MemoryStream()) {
                 while (true) {
-                    int read = 0;
-                    read = stream.Read(buffer, 0, buffer.Length);
+                    int read = stream.Read(buffer, 0, buffer.Length);
                     if (read <= 0) return tempStream.ToArray();
                     tempStream.Write(buffer, 0, read);
                 }
@@ -2274,8 +2259,7 @@ namespace DrameTec.ImageZoom {
                     return true;
                 try {
                     page = Activator.CreateInstance(page).GetType().BaseType;
-                } catch (Exception ex) {
-                    if (ex != null) ex = null;
+                } catch (Exception) {
                     return false;
                 }
             }
@@ -2296,11 +2280,10 @@ namespace DrameTec.ImageZoom {
                 objects += string.Format("'{0}',", entity);
             }
             // Removes the trailing comma left by the loop. With no entries this gives "[];".
-            objects = objects.TrimEnd(Convert.ToChar(","));
+            objects = objects.TrimEnd(',');
             #region update script
 
-            string scriptValue = "";
-            scriptValue = "[{objects}];";
+            string scriptValue = "[{objects}];";
             StringBuilder script = new StringBuilder();
 
             string refClientId = ClientID + "_ImageZoomEntries";
@@ -2442,10 +2425,9 @@ namespace DrameTec.ImageZoom {
             #region register script for script file
 
             HtmlHead head = Page.Header;
-            Literal lit;
             bool isIncluded = false;
 
-            lit = new Literal();
+            Literal lit = new Literal();
             lit.ID = "izScript";
             lit.Text = string.Format("<script src=\"{0}\" type=\"text/javascript\" ></script>",
                                      Page.ClientScript.GetWebResourceUrl(typeof (ImageZoom),
@@ -2481,7 +2463,7 @@ namespace DrameTec.ImageZoom {
             // The DataBound handler is wired only when a data source was restored, because it
             // builds the pager from that data.
             if (InternalDataSource.Count > 0) {
-                DataBinding += new EventHandler(BoundControl_DataBound);
+                DataBinding += BoundControl_DataBound;
             }
             #endregion
 
@@ -2531,21 +2513,15 @@ namespace DrameTec.ImageZoom {
             #endregion
 
             #region register script
-            bool isInsideGrid = false;
-
             // Inside a callback grid, the id script is written into a hidden div, because startup
             // scripts are not run there.
-            if (ScriptManagerHelper.IsInsideGridWithCallback(this)) {
-                isInsideGrid = true;
-            }
+            bool isInsideGrid = ScriptManagerHelper.IsInsideGridWithCallback(this);
 
             // The hierarchy is built here if nothing built it earlier in the request, such as a
             // page that never bound data.
             if (!ChildControlsCreated) {
                 CreateControlHierarchy(false);
             }
-
-            ScriptManagerHelper scriptManager = new ScriptManagerHelper(this);
 
             if (isInsideGrid) {
                 HtmlGenericControl script = new HtmlGenericControl("div");
@@ -2605,7 +2581,7 @@ namespace DrameTec.ImageZoom {
             PagerContainer.RenderControl(pager);
 
             return ClientID + "||" + result.ToString() + "||" + pageResult.ToString() + "||" + EntryScripts + "||" +
-                   RegisterScript() + "||" + CurrentPageIndex + "||" + TotalPagesToShow.ToString();
+                   RegisterScript() + "||" + CurrentPageIndex + "||" + TotalPagesToShow;
         }
 
         /// <summary>
@@ -2617,7 +2593,7 @@ namespace DrameTec.ImageZoom {
         /// parsed with int.Parse and Convert.ToInt32, so a malformed argument throws.
         /// </summary>
         public void RaiseCallbackEvent(string eventArgument) {
-            string[] args = eventArgument.Split(",".ToCharArray());
+            string[] args = eventArgument.Split(',');
 
             // This flag must be set before Update runs. GetGalleryControl reads it to give each
             // entry the ClientID-prefixed id used in callback markup.
@@ -2632,7 +2608,7 @@ namespace DrameTec.ImageZoom {
 
                 RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Pager));
 
-                string[] imgSz = args[2].Split(Convert.ToChar("X"));
+                string[] imgSz = args[2].Split('X');
 
                 ThumbnailWidth = Convert.ToInt32(imgSz[0]);
                 ThumbnailHeight = Convert.ToInt32(imgSz[1]);
@@ -2646,17 +2622,15 @@ namespace DrameTec.ImageZoom {
                 CurrentPageIndex = int.Parse(args[1]);
 
 
-                string totalP = args[4];
-
                 // Moves forward only while below the total sent by the client. On the last page
                 // the index stays as it is.
-                if (CurrentPageIndex < int.Parse(totalP)) {
+                if (CurrentPageIndex < int.Parse(args[4])) {
                     CurrentPageIndex = CurrentPageIndex + 1;
                 }
 
                 RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Next));
 
-                string[] imgSz = args[2].Split(Convert.ToChar("X"));
+                string[] imgSz = args[2].Split('X');
 
                 ThumbnailWidth = Convert.ToInt32(imgSz[0]);
                 ThumbnailHeight = Convert.ToInt32(imgSz[1]);
@@ -2670,7 +2644,7 @@ namespace DrameTec.ImageZoom {
 
 
                 RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Last));
-                string[] imgSz = args[1].Split(Convert.ToChar("X"));
+                string[] imgSz = args[1].Split('X');
 
                 ThumbnailWidth = Convert.ToInt32(imgSz[0]);
                 ThumbnailHeight = Convert.ToInt32(imgSz[1]);
@@ -2683,7 +2657,7 @@ namespace DrameTec.ImageZoom {
                 CurrentPageIndex = 1;
                 RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.First));
 
-                string[] imgSz = args[1].Split(Convert.ToChar("X"));
+                string[] imgSz = args[1].Split('X');
 
                 ThumbnailWidth = Convert.ToInt32(imgSz[0]);
                 ThumbnailHeight = Convert.ToInt32(imgSz[1]);
@@ -2702,7 +2676,7 @@ namespace DrameTec.ImageZoom {
 
                 RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Previous));
 
-                string[] imgSz = args[2].Split(Convert.ToChar("X"));
+                string[] imgSz = args[2].Split('X');
 
                 ThumbnailWidth = Convert.ToInt32(imgSz[0]);
                 ThumbnailHeight = Convert.ToInt32(imgSz[1]);
@@ -2717,7 +2691,7 @@ namespace DrameTec.ImageZoom {
                 CurrentPageIndex = 1;
 
 
-                string[] imgSz = args[2].Split(Convert.ToChar("X"));
+                string[] imgSz = args[2].Split('X');
 
                 ThumbnailWidth = Convert.ToInt32(imgSz[0]);
                 ThumbnailHeight = Convert.ToInt32(imgSz[1]);
@@ -2726,7 +2700,7 @@ namespace DrameTec.ImageZoom {
 
                 Update();
             } else if (args[0] == "ImageSize") {
-                string[] imgSz = args[1].Split(Convert.ToChar("X"));
+                string[] imgSz = args[1].Split('X');
 
                 ThumbnailWidth = Convert.ToInt32(imgSz[0]);
                 ThumbnailHeight = Convert.ToInt32(imgSz[1]);
@@ -2765,7 +2739,7 @@ namespace DrameTec.ImageZoom {
                     if (aux.IndexOf("~") == 0)
                         aux = ResolveUrl(aux);
 
-                    HttpRequest request = System.Web.HttpContext.Current.Request;
+                    HttpRequest request = HttpContext.Current.Request;
                     // The scheme comes from SERVER_PROTOCOL, such as "HTTP/1.1" giving "http",
                     // with an "s" added when HTTPS is "on".
                     var securePage = request.ServerVariables["HTTPS"] == "on";
@@ -2796,7 +2770,7 @@ namespace DrameTec.ImageZoom {
             // The selected value has the form "WxH" with an upper-case X, for example "150X150".
             string selectedValue = ((OboutDropDownList) sender).SelectedValue;
 
-            string[] imgSz = selectedValue.Split(Convert.ToChar("X"));
+            string[] imgSz = selectedValue.Split('X');
 
             ThumbnailWidth = Convert.ToInt32(imgSz[0]);
             ThumbnailHeight = Convert.ToInt32(imgSz[1]);
