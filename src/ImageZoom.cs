@@ -86,7 +86,7 @@ namespace DrameTec.ImageZoom {
             RelativeTop = 0;
             RelativeLeft = 0;
 
-            // The adapter registry is keyed by the data source type. GetBuilder looks it up with
+            // The adapter registry is keyed by the data source type. CreateBuilder looks it up with
             // the runtime type of InternalDataSource.
             AdapterCollection c = new AdapterCollection();
             c.Add(typeof (List<string>), new ListAdapterBuilder());
@@ -159,8 +159,8 @@ namespace DrameTec.ImageZoom {
 
             #region JavaScripts
 
-            zoom.ThumnailHeight = ThumbnailHeight;
-            zoom.Thumnailwidth = ThumbnailWidth;
+            zoom.ThumbnailHeight = ThumbnailHeight;
+            zoom.ThumbnailWidth = ThumbnailWidth;
             zoom.OnBeforeZoomIn = OnBeforeZoomIn;
             zoom.OnBeforeZoomOut = OnBeforeZoomOut;
             zoom.OnZoomIn = OnZoomIn;
@@ -185,8 +185,8 @@ namespace DrameTec.ImageZoom {
         /// Returns null when the index is past the entries built for the current page.
         /// </summary>
         public string GetImageZoomEntryByIndex(int index) {
-            if (index < _imageZoomEntry.Count)
-                return _imageZoomEntry[index];
+            if (index < _entryClientIds.Count)
+                return _entryClientIds[index];
             return null;
         }
 
@@ -282,17 +282,17 @@ namespace DrameTec.ImageZoom {
                 HtmlGenericControl footerLeft = new HtmlGenericControl("div");
                 footerLeft.Attributes.Add("class", IzCssSettings.CssGalleryBottumLeft);
 
-                HtmlGenericControl gallertBottum = new HtmlGenericControl("div");
-                gallertBottum.Attributes.Add("class", IzCssSettings.CssGalleryBottum);
+                HtmlGenericControl galleryBottom = new HtmlGenericControl("div");
+                galleryBottom.Attributes.Add("class", IzCssSettings.CssGalleryBottum);
 
-                GetGalleryPagerControls(gallertBottum);
+                AddGalleryPagerControls(galleryBottom);
 
-                HtmlGenericControl gallertBottumRight = new HtmlGenericControl("div");
-                gallertBottumRight.Attributes.Add("class", IzCssSettings.CssGalleryBottumRight);
+                HtmlGenericControl galleryBottomRight = new HtmlGenericControl("div");
+                galleryBottomRight.Attributes.Add("class", IzCssSettings.CssGalleryBottumRight);
 
                 footerHolder.Controls.Add(footerLeft);
-                footerHolder.Controls.Add(gallertBottum);
-                footerHolder.Controls.Add(gallertBottumRight);
+                footerHolder.Controls.Add(galleryBottom);
+                footerHolder.Controls.Add(galleryBottomRight);
 
                 Controls.Add(footerHolder);
             }
@@ -314,8 +314,8 @@ namespace DrameTec.ImageZoom {
 
             // This aliases the paged list. The "~" resolution below writes back into it, so the
             // resolved url is what is stored.
-            List<string> lstTemp = _pagedDataSource;
-            _imageZoomEntry.Clear();
+            List<string> pageUrls = _pagedDataSource;
+            _entryClientIds.Clear();
             
             HtmlGenericControl rowControl = new HtmlGenericControl("ul");
             rowControl.Attributes.Add("class", IzCssSettings.CssImageZoomEntryRow);
@@ -333,14 +333,14 @@ namespace DrameTec.ImageZoom {
                     cellControl.Style.Add("Display", "inline");
                 }
 
-                if (i < lstTemp.Count) {
+                if (i < pageUrls.Count) {
                     cellControl.Attributes.Add("class", IzCssSettings.CssImageZoomEntryCell);
-                    if (lstTemp[i].StartsWith("~")) {
-                        lstTemp[i] = ResolveUrl(lstTemp[i]);
+                    if (pageUrls[i].StartsWith("~")) {
+                        pageUrls[i] = ResolveUrl(pageUrls[i]);
                     }
                     imageUrl = ImageUrl != string.Empty
-                                   ? string.Format("{0}/{1}", ImageUrl, lstTemp[i])
-                                   : lstTemp[i];
+                                   ? string.Format("{0}/{1}", ImageUrl, pageUrls[i])
+                                   : pageUrls[i];
                     // Descriptions are stored for the whole data source, so the index is offset by
                     // the page start. For example, with PageSize 5 on page 2, StartRow is 6 and
                     // cell i reads description 5 + i. The control-wide Description is used when no
@@ -383,9 +383,9 @@ namespace DrameTec.ImageZoom {
                     // entry's ClientID already carries the prefix; on a normal render the
                     // control's ClientID is added here.
                     if (IsCallback) {
-                        _imageZoomEntry.Add(zoom.ClientID);
+                        _entryClientIds.Add(zoom.ClientID);
                     } else {
-                        _imageZoomEntry.Add(ClientID + "_" + zoom.ClientID);
+                        _entryClientIds.Add(ClientID + "_" + zoom.ClientID);
                     }
 
                     i++;
@@ -413,7 +413,7 @@ namespace DrameTec.ImageZoom {
                     GeneratePagers();
                 }
                 if (AllowImageSizeSelection) {
-                    GetImageSizeSelector();
+                    FillImageSizeSelector();
                 } else {
                     // When size selection is off, the selector's parent is hidden instead of
                     // removed, so the template layout stays the same.
@@ -422,7 +422,7 @@ namespace DrameTec.ImageZoom {
                     }
                 }
                 if (AllowPageSizeSelection && AllowPaging) {
-                    GetPageSizeSelector();
+                    FillPageSizeSelector();
                 }
 
                 //used for next/prev zoomed images.
@@ -490,7 +490,7 @@ namespace DrameTec.ImageZoom {
                     rowControl.Controls.Add(cellControl);
 
                     // Joined with "_" as in GetGalleryControl, so the id is the one the entry renders.
-                    _imageZoomEntry.Add(ClientID + "_" + zoomEntry.ClientID);
+                    _entryClientIds.Add(ClientID + "_" + zoomEntry.ClientID);
                 }
 
                 Controls.Add(rowControl);
@@ -501,7 +501,7 @@ namespace DrameTec.ImageZoom {
         /// Puts the pager template container into the footer. The template is created here if it
         /// has not been created yet.
         /// </summary>
-        private void GetGalleryPagerControls(Control element) {
+        private void AddGalleryPagerControls(Control element) {
             if (_container == null) InstantiateTemplate();
 
             HtmlGenericControl rowControl = new HtmlGenericControl("ul");
@@ -647,7 +647,7 @@ namespace DrameTec.ImageZoom {
             // "Incorrect path in ImageUrl".
             set {
                 string val = value.Trim();
-                val = resolveServerSide(val);
+                val = ResolveServerSide(val);
                 if (val.StartsWith("http://") || val.StartsWith("https://")) {
                     IsPathAbsolute = true;
                     _imageUrl = val;
@@ -690,7 +690,7 @@ namespace DrameTec.ImageZoom {
             set {
                 string val = value;
 
-                val = resolveServerSide(val);
+                val = ResolveServerSide(val);
 
                 if (val.IndexOf("~") == 0)
                     val = ResolveUrl(val);
@@ -1037,19 +1037,19 @@ namespace DrameTec.ImageZoom {
 
                 if (columns == null && !AllowPaging) {
                     int totalItems = InternalDataSource.Count;
-                    int totalRows = 0;
-                    int users = ViewState["PageRows"] == null ? 4 : Rows;
+                    int totalColumns = 0;
+                    int rowCount = ViewState["PageRows"] == null ? 4 : Rows;
                     if (totalItems > 0) {
                         // Guards against division by zero when the row count is stored as 0.
-                        if (users == 0) users = 1;
-                        totalRows = totalItems/users;
+                        if (rowCount == 0) rowCount = 1;
+                        totalColumns = totalItems/rowCount;
                     }
 
-                    int remainer = totalItems%users;
-                    if (remainer > 0)
-                        totalRows = totalRows + 1;
+                    int remainder = totalItems%rowCount;
+                    if (remainder > 0)
+                        totalColumns = totalColumns + 1;
 
-                    columns = totalRows;
+                    columns = totalColumns;
                 }
                 if (columns != null && (int) columns == 0) columns = 1;
 
@@ -1075,14 +1075,14 @@ namespace DrameTec.ImageZoom {
                 if (rows == null && !AllowPaging) {
                     int totalItems = InternalDataSource.Count;
                     int totalRows = 0;
-                    int users = ViewState["PageColumns"] == null ? 4 : Columns;
+                    int columnCount = ViewState["PageColumns"] == null ? 4 : Columns;
                     if (totalItems > 0) {
                         // Same guard as in Columns, against a stored column count of 0.
-                        if (users == 0) users = 1;
-                        totalRows = totalItems/users;
+                        if (columnCount == 0) columnCount = 1;
+                        totalRows = totalItems/columnCount;
                     }
-                    int remainer = totalItems%users;
-                    if (remainer > 0)
+                    int remainder = totalItems%columnCount;
+                    if (remainder > 0)
                         totalRows = totalRows + 1;
 
                     rows = totalRows;
@@ -1219,7 +1219,7 @@ namespace DrameTec.ImageZoom {
         /// Client ids of the entries built for this request, in page order. They are filled during
         /// gallery building and read by RegisterScript.
         /// </summary>
-        private readonly List<string> _imageZoomEntry = new List<string>();
+        private readonly List<string> _entryClientIds = new List<string>();
 
         /// <summary>
         /// The options for the ImageSize drop-down list.
@@ -1293,7 +1293,7 @@ namespace DrameTec.ImageZoom {
             set { ViewState["CurrentPage"] = value; }
         }
 
-        private int _results = 10;
+        private int _numberOfPagesShown = 10;
 
         /// <summary>
         /// Sets the number of pages displayed in the footer.
@@ -1302,8 +1302,8 @@ namespace DrameTec.ImageZoom {
          DefaultValue(5),
          Description("Sets the number of pages displayed in the footer.")]
         public int NumberOfPagesShown {
-            get { return _results; }
-            set { _results = value; }
+            get { return _numberOfPagesShown; }
+            set { _numberOfPagesShown = value; }
         }
 
 
@@ -1417,13 +1417,12 @@ namespace DrameTec.ImageZoom {
         private AdapterCollection Adapters { get; set; }
 
         /// <summary>
-        /// Despite its name, this is the total number of items from the adapter, not the number of
-        /// pages.
+        /// The total number of items from the adapter.
         /// </summary>
-        private int TotalPage {
+        private int TotalItems {
             get {
                 if (_builder == null) {
-                    GetBuilder();
+                    CreateBuilder();
                 }
                 return _builder.Adapter.TotalCount;
             }
@@ -1434,7 +1433,7 @@ namespace DrameTec.ImageZoom {
         /// page size 5 gives 5 pages.
         /// </summary>
         internal int TotalPagesToShow {
-            get { return Convert.ToInt32(Math.Ceiling((double) TotalPage/PageSize)); }
+            get { return Convert.ToInt32(Math.Ceiling((double) TotalItems/PageSize)); }
         }
 
         /// <summary>
@@ -1542,8 +1541,8 @@ namespace DrameTec.ImageZoom {
                 // The page label caps the end of the range at the item total. For example, items
                 // 21 to 25 of 23 show as " 21 to 23 of 23".
                 PageNumberLabel.Text = string.Format(" {0} to {1} of {2}", StartRow,
-                                                     StartRow + PageSize - 1 > TotalPage ? TotalPage : StartRow + PageSize - 1,
-                                                     TotalPage);
+                                                     StartRow + PageSize - 1 > TotalItems ? TotalItems : StartRow + PageSize - 1,
+                                                     TotalItems);
                 return;
             }
 
@@ -1555,8 +1554,8 @@ namespace DrameTec.ImageZoom {
 
             if (PageNumberLabel != null) {
                 PageNumberLabel.Text = string.Format("Images per page:{0} - {1} to {2} of {3}", PageSize, StartRow,
-                                                     StartRow + PageSize - 1 > TotalPage ? TotalPage : StartRow + PageSize - 1,
-                                                     TotalPage);
+                                                     StartRow + PageSize - 1 > TotalItems ? TotalItems : StartRow + PageSize - 1,
+                                                     TotalItems);
             }
         }
 
@@ -1650,7 +1649,7 @@ namespace DrameTec.ImageZoom {
         /// <summary>
         /// Fills the page size drop-down, inserting the current page size when it is not among the options.
         /// </summary>
-        private void GetPageSizeSelector() {
+        private void FillPageSizeSelector() {
             // The options are rebuilt so that the current page size is always in the list. A
             // missing size goes in before the first larger option, and the stored options are then
             // rewritten to match the list. For example, options "5,10,20" with page size 15 become
@@ -1687,7 +1686,7 @@ namespace DrameTec.ImageZoom {
         /// <summary>
         /// Fills the image size drop-down, inserting the current thumbnail size when it is not among the options.
         /// </summary>
-        private void GetImageSizeSelector() {
+        private void FillImageSizeSelector() {
             // Same idea as the page size selector, but a missing "WxH" size is placed first, since
             // sizes are not compared numerically.
             ImageSizeSelector.Items.Clear();
@@ -1877,22 +1876,22 @@ namespace DrameTec.ImageZoom {
         public event PageDelegate PageChanged {
             add {
                 PageDelegate d;
-                PageDelegate f = _changed;
+                PageDelegate f = _pageChanged;
 
                 do {
                     d = f;
                     PageDelegate g = (PageDelegate) Delegate.Combine(d, value);
-                    f = Interlocked.CompareExchange(ref _changed, g, d);
+                    f = Interlocked.CompareExchange(ref _pageChanged, g, d);
                 } while (f != d);
             }
             remove {
                 PageDelegate d;
-                PageDelegate f = _changed;
+                PageDelegate f = _pageChanged;
 
                 do {
                     d = f;
                     PageDelegate g = (PageDelegate) Delegate.Remove(d, value);
-                    f = Interlocked.CompareExchange(ref _changed, g, d);
+                    f = Interlocked.CompareExchange(ref _pageChanged, g, d);
                 } while (f != d);
             }
         }
@@ -1905,28 +1904,28 @@ namespace DrameTec.ImageZoom {
         public event EventHandler DataUpdate {
             add {
                 EventHandler d;
-                EventHandler f = _boundUpdate;
+                EventHandler f = _dataUpdate;
 
                 do {
                     d = f;
                     EventHandler g = (EventHandler) Delegate.Combine(d, value);
-                    f = Interlocked.CompareExchange(ref _boundUpdate, g, d);
+                    f = Interlocked.CompareExchange(ref _dataUpdate, g, d);
                 } while (f != d);
             }
             remove {
                 EventHandler d;
-                EventHandler f = _boundUpdate;
+                EventHandler f = _dataUpdate;
 
                 do {
                     d = f;
                     EventHandler g = (EventHandler) Delegate.Remove(d, value);
-                    f = Interlocked.CompareExchange(ref _boundUpdate, g, d);
+                    f = Interlocked.CompareExchange(ref _dataUpdate, g, d);
                 } while (f != d);
             }
         }
 
-        private PageDelegate _changed;
-        private EventHandler _boundUpdate;
+        private PageDelegate _pageChanged;
+        private EventHandler _dataUpdate;
 
         /// <summary>
         /// Binds the parent.
@@ -1935,7 +1934,7 @@ namespace DrameTec.ImageZoom {
             // The builder is created lazily from the data source's type. BindParent then slices
             // the current page from it.
             if (_builder == null) {
-                GetBuilder();
+                CreateBuilder();
             }
 
             if (_builder != null) {
@@ -1948,7 +1947,7 @@ namespace DrameTec.ImageZoom {
 
         private List<string> _pagedDataSource = new List<string>();
 
-        private void GetBuilder() {
+        private void CreateBuilder() {
             // Adapters are looked up by the runtime type of the data source. Only List<string> is
             // registered in the constructor.
             _builder = Adapters[InternalDataSource.GetType()];
@@ -1959,18 +1958,18 @@ namespace DrameTec.ImageZoom {
          private List<string> _dataSource=new List<string>();
 
         /// <summary>
-        /// Handles the DataBound event of the BoundControl control.
+        /// Handles the DataBinding event of this control.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
-        private void BoundControl_DataBound(object sender, EventArgs e) {
+        private void ImageZoom_DataBinding(object sender, EventArgs e) {
             // A fresh builder is created on each DataBinding, so the paging uses the data source
             // as it is now.
             _builder = new ListAdapterBuilder {Source = InternalDataSource};
 
             ApplyDataSensitivityRules();
             BindParent();
-            RaiseEvent(_boundUpdate, this);
+            RaiseEvent(_dataUpdate, this);
         }
 
         /// <summary>
@@ -2071,7 +2070,7 @@ namespace DrameTec.ImageZoom {
             // Recreate Controls
             CreateChildControls();
             //Raise a bound update event
-            RaiseEvent(_boundUpdate, this);
+            RaiseEvent(_dataUpdate, this);
         }
 
         /// <summary>
@@ -2276,8 +2275,8 @@ namespace DrameTec.ImageZoom {
         /// </summary>
         private string RegisterScript() {
             string objects = "";
-            foreach (string entity in _imageZoomEntry.ToArray()) {
-                objects += string.Format("'{0}',", entity);
+            foreach (string clientId in _entryClientIds) {
+                objects += string.Format("'{0}',", clientId);
             }
             // Removes the trailing comma left by the loop. With no entries this gives "[];".
             objects = objects.TrimEnd(',');
@@ -2319,59 +2318,55 @@ namespace DrameTec.ImageZoom {
         /// folder the embedded simple stylesheet is linked.
         /// </summary>
         private string RegisterCss() {
-            string[] value1 = null;
-
             #region Check style folder
 
             // The last path segment names the style. A folder ending in "/" gives an empty name.
             if (StyleFolder != string.Empty) {
-                value1 = (StyleFolder.Split('/'));
-                _style = value1[value1.Length - 1];
+                string[] folderParts = StyleFolder.Split('/');
+                _style = folderParts[folderParts.Length - 1];
             } else {
                 _style = "simple";
             }
 
             #endregion
 
-            string Css = "";
+            string css;
 
 
             if (StyleFolder == string.Empty) {
-                Css = string.Format("<link href=\"{0}\" rel=\"stylesheet\" type=\"text/css\" />",
+                css = string.Format("<link href=\"{0}\" rel=\"stylesheet\" type=\"text/css\" />",
                                     Page.ClientScript.GetWebResourceUrl(GetType(),
                                                                         "DrameTec.ImageZoom.Resources.style.simple.min.css").
                                         Replace(".css", ""));
             } else {
-                Css = string.Format("<link href=\"{0}.css\" rel=\"stylesheet\" type=\"text/css\" />",
+                css = string.Format("<link href=\"{0}.css\" rel=\"stylesheet\" type=\"text/css\" />",
                                     StyleFolder + "/" + _style);
             }
-            return Css;
+            return css;
         }
 
         private string GetRegisterCss() {
-            string[] value1 = null;
-
             #region Check style folder
 
             if (StyleFolder != string.Empty) {
-                value1 = (StyleFolder.Split('/'));
-                _style = value1[value1.Length - 1];
+                string[] folderParts = StyleFolder.Split('/');
+                _style = folderParts[folderParts.Length - 1];
             } else {
                 _style = "simple";
             }
 
             #endregion
 
-            string Css = "";
+            string css;
             if (StyleFolder == string.Empty) {
-                Css = Page.ClientScript.GetWebResourceUrl(GetType(),
+                css = Page.ClientScript.GetWebResourceUrl(GetType(),
                                                           "DrameTec.ImageZoom.Resources.style.simple.min.css").Replace
                     (".css", "");
             } else {
-                Css = StyleFolder + "/" + _style + ".css";
+                css = StyleFolder + "/" + _style + ".css";
             }
 
-            return Css;
+            return css;
         }
 
         private string _style;
@@ -2463,7 +2458,7 @@ namespace DrameTec.ImageZoom {
             // The DataBound handler is wired only when a data source was restored, because it
             // builds the pager from that data.
             if (InternalDataSource.Count > 0) {
-                DataBinding += BoundControl_DataBound;
+                DataBinding += ImageZoom_DataBinding;
             }
             #endregion
 
@@ -2471,13 +2466,11 @@ namespace DrameTec.ImageZoom {
         }
 
         protected override void OnPreRender(EventArgs e) {
-            string[] value1 = null;
-
             #region _izScriptManager to register css
 
             if (StyleFolder != string.Empty) {
-                value1 = (StyleFolder.Split('/'));
-                _style = value1[value1.Length - 1];
+                string[] folderParts = StyleFolder.Split('/');
+                _style = folderParts[folderParts.Length - 1];
             } else {
                 _style = "simple";
             }
@@ -2501,11 +2494,10 @@ namespace DrameTec.ImageZoom {
         }
 
         protected override void Render(HtmlTextWriter writer) {
-            string[] value1 = null;
             #region _izScriptManager to register css
             if (StyleFolder != string.Empty) {
-                value1 = (StyleFolder.Split('/'));
-                _style = value1[value1.Length - 1];
+                string[] folderParts = StyleFolder.Split('/');
+                _style = folderParts[folderParts.Length - 1];
             } else {
                 _style = "simple";
             }
@@ -2606,7 +2598,7 @@ namespace DrameTec.ImageZoom {
             if (args[0] == "page") {
                 CurrentPageIndex = int.Parse(args[1]);
 
-                RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Pager));
+                RaiseEvent(_pageChanged, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Pager));
 
                 string[] imgSz = args[2].Split('X');
 
@@ -2628,7 +2620,7 @@ namespace DrameTec.ImageZoom {
                     CurrentPageIndex = CurrentPageIndex + 1;
                 }
 
-                RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Next));
+                RaiseEvent(_pageChanged, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Next));
 
                 string[] imgSz = args[2].Split('X');
 
@@ -2643,7 +2635,7 @@ namespace DrameTec.ImageZoom {
                 CurrentPageIndex = int.Parse(args[3]);
 
 
-                RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Last));
+                RaiseEvent(_pageChanged, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Last));
                 string[] imgSz = args[1].Split('X');
 
                 ThumbnailWidth = Convert.ToInt32(imgSz[0]);
@@ -2655,7 +2647,7 @@ namespace DrameTec.ImageZoom {
                 Update();
             } else if (args[0] == "FirstPage") {
                 CurrentPageIndex = 1;
-                RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.First));
+                RaiseEvent(_pageChanged, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.First));
 
                 string[] imgSz = args[1].Split('X');
 
@@ -2674,7 +2666,7 @@ namespace DrameTec.ImageZoom {
                     CurrentPageIndex = CurrentPageIndex - 1;
                 }
 
-                RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Previous));
+                RaiseEvent(_pageChanged, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Previous));
 
                 string[] imgSz = args[2].Split('X');
 
@@ -2729,15 +2721,15 @@ namespace DrameTec.ImageZoom {
         public void RaisePostDataChangedEvent() {
         }
 
-        private string resolveServerSide(string imagePath) {
-            string aux = imagePath;
+        private string ResolveServerSide(string imagePath) {
+            string url = imagePath;
 
-            if (aux.IndexOf(".aspx", StringComparison.OrdinalIgnoreCase) > 0 ||
-                aux.IndexOf(".php", StringComparison.OrdinalIgnoreCase) > 0 ||
-                aux.IndexOf(".ashx", StringComparison.OrdinalIgnoreCase) > 0) {
-                if (!aux.StartsWith("http://") && !aux.StartsWith("https://")) {
-                    if (aux.IndexOf("~") == 0)
-                        aux = ResolveUrl(aux);
+            if (url.IndexOf(".aspx", StringComparison.OrdinalIgnoreCase) > 0 ||
+                url.IndexOf(".php", StringComparison.OrdinalIgnoreCase) > 0 ||
+                url.IndexOf(".ashx", StringComparison.OrdinalIgnoreCase) > 0) {
+                if (!url.StartsWith("http://") && !url.StartsWith("https://")) {
+                    if (url.IndexOf("~") == 0)
+                        url = ResolveUrl(url);
 
                     HttpRequest request = HttpContext.Current.Request;
                     // The scheme comes from SERVER_PROTOCOL, such as "HTTP/1.1" giving "http",
@@ -2751,14 +2743,14 @@ namespace DrameTec.ImageZoom {
                     var baseUrl = protocol + "://" + request.ServerVariables["SERVER_NAME"] + port;
 
                     // A leading slash is added so that the path joins the host correctly.
-                    if (!aux.StartsWith("/"))
-                        aux = "/" + aux;
+                    if (!url.StartsWith("/"))
+                        url = "/" + url;
 
-                    aux = baseUrl + aux;
+                    url = baseUrl + url;
                 }
             }
 
-            return aux;
+            return url;
         }
 
         /// <summary>
@@ -2802,7 +2794,7 @@ namespace DrameTec.ImageZoom {
             // The page number is read from the button ID given in GeneratePagers.
             CurrentPageIndex = int.Parse(pgButton.ID);
 
-            RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Pager));
+            RaiseEvent(_pageChanged, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Pager));
 
             Update();
         }
@@ -2817,7 +2809,7 @@ namespace DrameTec.ImageZoom {
             if (CurrentPageIndex < TotalPagesToShow)
                 CurrentPageIndex = CurrentPageIndex + 1;
 
-            RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Next));
+            RaiseEvent(_pageChanged, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Next));
 
             Update();
         }
@@ -2831,7 +2823,7 @@ namespace DrameTec.ImageZoom {
             if (CurrentPageIndex > 1)
                 CurrentPageIndex = CurrentPageIndex - 1;
 
-            RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Previous));
+            RaiseEvent(_pageChanged, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Previous));
 
             Update();
         }
@@ -2844,7 +2836,7 @@ namespace DrameTec.ImageZoom {
         private void First_Click(object sender, EventArgs e) {
             CurrentPageIndex = 1;
 
-            RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.First));
+            RaiseEvent(_pageChanged, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.First));
 
             Update();
         }
@@ -2858,7 +2850,7 @@ namespace DrameTec.ImageZoom {
             // Jumps to the computed last page, for example 5 for 23 items at page size 5.
             CurrentPageIndex = TotalPagesToShow;
 
-            RaiseEvent(_changed, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Last));
+            RaiseEvent(_pageChanged, this, new PageChangedEventArgs(CurrentPageIndex, PagedEventInvoker.Last));
 
             Update();
         }

@@ -40,8 +40,8 @@ namespace DrameTec.ImageZoom {
         public int RelativeLeft { get; set; }
         public int RelativeTop { get; set; }
         public int zIndex { get; set; }
-        public int ThumnailHeight { get; set; }
-        public int Thumnailwidth { get; set; }
+        public int ThumbnailHeight { get; set; }
+        public int ThumbnailWidth { get; set; }
 
         public string OnBeforeZoomIn { get; set; }
         public string OnBeforeZoomOut { get; set; }
@@ -118,7 +118,7 @@ namespace DrameTec.ImageZoom {
                 return ImageUrl;
             StringBuilder url = new StringBuilder(_owner.HttpHandlerName);
             url.Append("?img=").Append(HttpUtility.UrlEncode(_owner.ResolveUrl(ImageUrl)))
-               .Append("&w=").Append(Thumnailwidth).Append("&h=").Append(ThumnailHeight);
+               .Append("&w=").Append(ThumbnailWidth).Append("&h=").Append(ThumbnailHeight);
             if (_owner.ThumbnailWatermark)
                 url.Append("&wm=").Append(HttpUtility.UrlEncode(Description))
                    .Append("&wmc=").Append(HttpUtility.UrlEncode(ColorTranslator.ToHtml(_owner.ThumbnailWatermarkColor)))
@@ -140,8 +140,8 @@ namespace DrameTec.ImageZoom {
 
             writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
             writer.AddAttribute(HtmlTextWriterAttribute.Src, ThumbnailUrl());
-            writer.AddAttribute(HtmlTextWriterAttribute.Width, Thumnailwidth.ToString());
-            writer.AddAttribute(HtmlTextWriterAttribute.Height, ThumnailHeight.ToString());
+            writer.AddAttribute(HtmlTextWriterAttribute.Width, ThumbnailWidth.ToString());
+            writer.AddAttribute(HtmlTextWriterAttribute.Height, ThumbnailHeight.ToString());
             writer.AddAttribute(HtmlTextWriterAttribute.Alt, AlternateText ?? "");
             writer.RenderBeginTag(HtmlTextWriterTag.Img);
             writer.RenderEndTag();
