@@ -95,7 +95,7 @@ namespace DrameTec.ImageZoom {
 
         #endregion
 
-        #region Obsolete properties
+        #region Properties hidden from the designer
 
         [Browsable(false)]
         public override bool Enabled {
@@ -764,7 +764,7 @@ namespace DrameTec.ImageZoom {
         }
 
         /// <summary>
-        /// BigImage weidth.
+        /// BigImage width.
         /// </summary>
         [
             Bindable(true),
@@ -1864,7 +1864,7 @@ namespace DrameTec.ImageZoom {
 
         #endregion
 
-        #region Implemetation of the paging control
+        #region Implementation of the paging control
 
         private AdapterBuilder _builder;
 
